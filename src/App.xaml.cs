@@ -2,13 +2,20 @@ using System;
 using System.IO;
 
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 using ComedyStory.DB;
 
 namespace ComedyStory
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class App : Application
     {
+        /// <summary>
+        /// Static so any page can read the screen size; nothing shown here sets these values.
+        /// </summary>
+        public static double ScreenHeight { get; set; }
+        public static double ScreenWidth { get; set; }
 
         public static AppDatabase database;
         public App()

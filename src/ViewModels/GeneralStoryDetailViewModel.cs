@@ -1,4 +1,3 @@
-using ComedyStory.Helpers;
 using ComedyStory.Models;
 using ComedyStory.Views;
 using Refit;

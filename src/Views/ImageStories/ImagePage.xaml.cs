@@ -1,7 +1,6 @@
 using ComedyStory.Controls;
 using ComedyStory.ViewModels;
 using ComedyStory.Views.StoryDetails;
-using ComedyStory.Views.Users;
 using Plugin.Connectivity;
 using System;
 using ComedyStory.Models;
@@ -11,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 
 
-using ComedyStory.Services;
 using System.Runtime.Serialization.Json;
 using System.Net.Http;
 
