@@ -4,7 +4,10 @@ namespace ComedyStory.Utils
 {
     public class Constants
     {
-        public const String HOST = "https://stories.example/develop";
+        /// <summary>
+        /// The web API, from the environment variable COMEDYSTORY_HOST when it is set.
+        /// </summary>
+        public static readonly String HOST = Environment.GetEnvironmentVariable("COMEDYSTORY_HOST") ?? "https://stories.example/develop";
         /// <summary>
         /// Used as the LocalId of the liked menu, so it must not clash with the ids of cached
         /// menus.

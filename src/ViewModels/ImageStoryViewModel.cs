@@ -166,7 +166,7 @@ namespace ComedyStory.ViewModels
 				{
 					BaseAddress = new Uri(Constants.HOST),
 					Timeout = TimeSpan.FromSeconds(10)
-				});
+				}, new RefitSettings(new NewtonsoftJsonContentSerializer()));
                 Dictionary<string, object> storyIdDictionary = new Dictionary<string, object>();
                 storyIdDictionary.Add("story_id", serverStoryId);
                 // The call is not awaited, so the catch only sees errors thrown before the request
@@ -190,7 +190,7 @@ namespace ComedyStory.ViewModels
             {
                 BaseAddress = new Uri(Constants.HOST),
                 Timeout = TimeSpan.FromSeconds(10)
-            });
+            }, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             // When cached stories exist, the server fetch runs in the background and only writes
             // to the database; the list on screen is not reloaded from it.
             if (StoryItems.Count > 0)

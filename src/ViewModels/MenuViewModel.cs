@@ -67,7 +67,7 @@ namespace ComedyStory.ViewModels
             {
                 BaseAddress = new Uri(Constants.HOST),
                 Timeout = TimeSpan.FromSeconds(10)
-            });
+            }, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             // The liked entry is always present, so a count above 1 means real menus are cached.
             // In that case the server sync runs in the background and the screen is not updated.
             if (MenuItems.Count > 1)

@@ -162,7 +162,7 @@ namespace ComedyStory.ViewModels
                 {
                     BaseAddress = new Uri(Constants.HOST),
                     Timeout = TimeSpan.FromSeconds(10)
-                });
+                }, new RefitSettings(new NewtonsoftJsonContentSerializer()));
                 Dictionary<string, object> storyIdDictionary = new Dictionary<string, object>();
                 storyIdDictionary.Add("story_id", serverStoryId);
                 // Not awaited; errors from the request itself are never caught here.
@@ -186,7 +186,7 @@ namespace ComedyStory.ViewModels
             {
                 BaseAddress = new Uri(Constants.HOST),
                 Timeout = TimeSpan.FromSeconds(10)
-            });
+            }, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             // With a cache, the server fetch only updates the database in the background and the
             // screen is not refreshed.
             if (StoryItems.Count > 0)

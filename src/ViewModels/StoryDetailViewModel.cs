@@ -245,7 +245,7 @@ namespace ComedyStory.ViewModels
                 {
                     BaseAddress = new Uri(Constants.HOST),
                     Timeout = TimeSpan.FromSeconds(10)
-                });
+                }, new RefitSettings(new NewtonsoftJsonContentSerializer()));
                 Dictionary<string, object> storyIdDictionary = new Dictionary<string, object>();
                 storyIdDictionary.Add("story_id", serverStoryId);
                 // Not awaited; the catch only sees errors thrown synchronously.

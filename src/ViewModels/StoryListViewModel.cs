@@ -133,7 +133,7 @@ namespace ComedyStory.ViewModels
             {
                 BaseAddress = new Uri(Constants.HOST),
                 Timeout = TimeSpan.FromSeconds(10)
-            });
+            }, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             // With a cache, the server sync only updates the database in the background.
             if (StoryItems.Count > 0)
             {

@@ -56,12 +56,13 @@ namespace PhoneHost
         public static void Invoke(Action action) => Invoke(() => { action(); return true; });
 
         /// <summary>
-        /// Waits, at most the given seconds, until the condition read on the main thread holds.
+        /// Waits, at most the given seconds, until the condition holds. What the screen shows is
+        /// read through Invoke.
         /// </summary>
         public static void WaitUntil(Func<bool> condition, string what, int seconds = 15)
         {
             var end = DateTime.UtcNow.AddSeconds(seconds);
-            while (!Invoke(condition))
+            while (!condition())
             {
                 if (DateTime.UtcNow > end)
                 {
