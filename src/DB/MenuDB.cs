@@ -43,7 +43,8 @@ namespace ComedyStory.DB
                 if (isExistd)
                 {
                     Console.WriteLine("SaveItemAsync - update - 2");
-                    // With LocalId still 0 this update matches no row and returns 0.
+                    // Copies the stored key so the update hits the existing row instead of none.
+                    menu.LocalId = (await database.Table<MenuModel>().Where(i => i.ServerId == menu.ServerId).FirstAsync()).LocalId;
                     return await database.UpdateAsync(menu);
                 }
                 else

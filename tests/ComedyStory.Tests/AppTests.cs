@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using ComedyStory.Views.SentenceStories;
 using PhoneHost;
 using Xunit;
@@ -23,6 +24,22 @@ namespace ComedyStory.Tests
             var expected = server.Categories.Select(c => StartedApp.Host + "/" + c["icon_url"] + "  " + c["name"]).Append(Favourites);
             Assert.Equal(expected, rows);
             Assert.Equal(new[] { 1, 2, 12, 13 }, App.AppDatabase.MenuDB.GetMenusAync().Result.Select(m => m.ServerId));
+        }
+
+        [Fact]
+        public void PullToRefreshShowsCategoriesTheServerAddedOrRenamed()
+        {
+            var server = StartedApp.Launch();
+            var list = StartedApp.LoadedList();
+            lock (server)
+            {
+                server.Categories[0]["name"] = "Truyện cười ngắn";
+                server.Categories.Add(new JsonObject { ["id"] = 3, ["name"] = "Truyện cười gia đình", ["description"] = "", ["icon_url"] = "gia-dinh.png" });
+            }
+
+            StartedApp.PullToRefresh(list);
+            var expected = new[] { "Truyện cười ngắn", "Truyện cười học đường", "Câu nói vui", "Ảnh vui", "Truyện cười gia đình", "Truyện Yêu Thích" };
+            Phone.WaitUntil(() => StartedApp.Rows(list).Select(row => row.Split("  ")[1]).SequenceEqual(expected), "the renamed and the new category");
         }
 
         [Fact]

@@ -69,6 +69,11 @@ namespace ComedyStory.Tests
             Phone.Invoke(() => list.SelectedItem = Phone.Cells(list)[Phone.Rows(list).FindIndex(row => row.Contains(rowText))].BindingContext);
         }
 
+        public static void PullToRefresh(ListView list)
+        {
+            Phone.Invoke(() => ((IListViewController)list).SendRefreshing());
+        }
+
         public static void Click(ListView list, int row, int button = 0)
         {
             Phone.Invoke(() => ((IButtonController)Phone.Find<ImageButton>(Phone.Cells(list)[row])[button]).SendClicked());

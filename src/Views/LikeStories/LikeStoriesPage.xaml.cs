@@ -59,13 +59,13 @@ namespace ComedyStory.Views.LikeStories
 		void ImageButton_Clicked(object sender, EventArgs e)
 		{
 			var story = (StoryModel)((ImageButton)sender).BindingContext;
-			// Type 13 stories share their Content as a link; all others share only their title.
+			// Type 13 stories share their image address as a link; all others share only their title.
 			if (story.TypeId == 13)
 			{
 				Share.RequestAsync(new ShareTextRequest
 				{
 					Title = "Chia sẻ",
-					Uri = story.Content
+					Uri = story.ImageUrl
 				});
 			}
 			else
