@@ -101,20 +101,35 @@ namespace PhoneHost
         public static IReadOnlyList<Cell> Cells(ListView list) => ((ITemplatedItemsView<Cell>)list).TemplatedItems;
 
         /// <summary>
-        /// One line per row of the list: the texts and image sources shown in it, in order.
+        /// One line per row of the list: what the row shows, in order.
         /// </summary>
         public static List<string> Rows(ListView list)
         {
-            return Cells(list).Select(cell => string.Join("  ", Find<View>(cell).Select(Shown).Where(s => !string.IsNullOrEmpty(s)))).ToList();
+            return Cells(list).Select(cell => string.Join("  ", Shown(cell))).ToList();
         }
 
-        static string Shown(View view)
+        /// <summary>
+        /// What the screen shows of the element: the texts, image addresses and web pages of its
+        /// visible views, in order.
+        /// </summary>
+        public static List<string> Shown(Element root)
+        {
+            return Find<View>(root).Where(IsVisible).Select(Content).Where(s => !string.IsNullOrEmpty(s)).ToList();
+        }
+
+        static bool IsVisible(Element element)
+        {
+            return !(element is VisualElement visual) || (visual.IsVisible && (element.Parent == null || IsVisible(element.Parent)));
+        }
+
+        static string Content(View view)
         {
             switch (view)
             {
                 case Label label: return label.Text;
                 case Image image: return Address(image.Source);
                 case ImageButton button: return Address(button.Source);
+                case WebView web: return (web.Source as HtmlWebViewSource)?.Html;
                 default: return null;
             }
         }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using ComedyStory.DB;
+using ComedyStory.Models;
 using PhoneHost;
 using Plugin.Connectivity;
 using StoryServer;
@@ -12,7 +13,7 @@ using Xamarin.Forms;
 namespace ComedyStory.Tests
 {
     /// <summary>
-    /// Starts the story server stand-in afresh and the app on the stand-in phone, as stubs/PhoneHost's
+    /// Starts the story server stand-in and the app on the stand-in phone, as stubs/PhoneHost's
     /// Program does, and does what a user's finger does.
     /// </summary>
     static class StartedApp
@@ -38,14 +39,36 @@ namespace ComedyStory.Tests
 
         public static string NewDatabasePath() => Path.Combine(Path.GetTempPath(), "comedystory-" + Guid.NewGuid());
 
-        public static Server Launch(string databasePath = null, bool connected = true)
+        /// <summary>
+        /// Starts the story server afresh from its data file.
+        /// </summary>
+        public static Server StartServer()
         {
             server?.Dispose();
-            server = new Server(port, Path.Combine(AppContext.BaseDirectory, "stories.json"));
+            return server = new Server(port, Path.Combine(AppContext.BaseDirectory, "stories.json"));
+        }
+
+        public static void Launch(string databasePath = null, bool connected = true)
+        {
             App.database = new AppDatabase(databasePath ?? NewDatabasePath());
             CrossConnectivity.Current.IsConnected = connected;
             Phone.Launch();
-            return server;
+        }
+
+        /// <summary>
+        /// Starts the server and the app, and opens the category whose row shows the given name.
+        /// </summary>
+        public static Server LaunchAndOpen(string category)
+        {
+            var started = StartServer();
+            Launch();
+            Tap(LoadedList(), category);
+            return started;
+        }
+
+        public static void Back()
+        {
+            Phone.Invoke(() => ((NavigationPage)Application.Current.MainPage).PopAsync());
         }
 
         /// <summary>
@@ -74,9 +97,17 @@ namespace ComedyStory.Tests
             Phone.Invoke(() => ((IListViewController)list).SendRefreshing());
         }
 
-        public static void Click(ListView list, int row, int button = 0)
+        /// <summary>
+        /// Clicks the given image button (counted in order) of what the function returns.
+        /// </summary>
+        public static void Click(Func<Element> on, int button = 0)
         {
-            Phone.Invoke(() => ((IButtonController)Phone.Find<ImageButton>(Phone.Cells(list)[row])[button]).SendClicked());
+            Phone.Invoke(() => ((IButtonController)Phone.Find<ImageButton>(on())[button]).SendClicked());
+        }
+
+        public static StoryModel Stored(int typeId, int storyId)
+        {
+            return App.AppDatabase.StoryDB.GetNewestStoriesAync(typeId).Result.First(story => story.ServerId == storyId);
         }
 
         public static int ServerLikes(Server server, int storyId)
