@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Threading.Tasks;
 using ComedyStory.Views.ImageStories;
 using ComedyStory.Views.LikeStories;
 using ComedyStory.Views.SentenceStories;
@@ -19,7 +20,7 @@ namespace ComedyStory.Tests
         const string Favourites = "icon_liked_menu  Truyện Yêu Thích";
 
         [Fact]
-        public void StartListsTheServersCategoriesThenFavouritesAndStoresThem()
+        public async Task StartListsTheServersCategoriesThenFavouritesAndStoresThem()
         {
             var server = StartedApp.StartServer();
             StartedApp.Launch();
@@ -28,7 +29,7 @@ namespace ComedyStory.Tests
             Assert.Equal("Thể loại", Phone.Invoke(() => Phone.FrontPage.Title));
             var expected = server.Categories.Select(c => StartedApp.Host + "/" + c["icon_url"] + "  " + c["name"]).Append(Favourites);
             Assert.Equal(expected, rows);
-            Assert.Equal(new[] { 1, 2, 12, 13 }, App.AppDatabase.MenuDB.GetMenusAync().Result.Select(m => m.ServerId));
+            Assert.Equal(new[] { 1, 2, 12, 13 }, (await App.AppDatabase.MenuDB.GetMenusAync()).Select(m => m.ServerId));
         }
 
         [Fact]
@@ -66,14 +67,14 @@ namespace ComedyStory.Tests
         }
 
         [Fact]
-        public void CategoryTabsListUnreadAndReadStoriesAndAReadStoryMoves()
+        public async Task CategoryTabsListUnreadAndReadStoriesAndAReadStoryMoves()
         {
             StartedApp.LaunchAndOpen("Truyện cười dân gian");
             var tabs = Assert.IsType<TabbedPage>(Phone.Invoke(() => Phone.FrontPage), false);
             Assert.Equal(("Truyện cười dân gian", "Chưa đọc", "Đã đọc"), Phone.Invoke(() => (tabs.Title, tabs.Children[0].Title, tabs.Children[1].Title)));
             var unread = StartedApp.LoadedList();
             Assert.Equal(new[] { "Con gà biết gáy  selected_heart.png  4", "Cái nón mới  selected_heart.png  2", "Đi chợ  selected_heart.png  7" }, StartedApp.Rows(unread));
-            Assert.Equal(3, App.AppDatabase.StoryDB.GetNewestStoriesAync(1).Result.Count);
+            Assert.Equal(3, (await App.AppDatabase.StoryDB.GetNewestStoriesAync(1)).Count);
 
             StartedApp.Tap(unread, "Con gà biết gáy");
             StartedApp.Back();
