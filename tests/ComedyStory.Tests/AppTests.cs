@@ -61,9 +61,13 @@ namespace ComedyStory.Tests
                 server.Categories.Add(new JsonObject { ["id"] = 3, ["name"] = "Truyện cười gia đình", ["description"] = "", ["icon_url"] = "gia-dinh.png" });
             }
 
+            // With categories on screen the refresh may only sync them into the database in the
+            // background; the next refresh shows what it stored.
             StartedApp.PullToRefresh(list);
-            var expected = new[] { "Truyện cười ngắn", "Truyện cười học đường", "Câu nói vui", "Ảnh vui", "Truyện cười gia đình", "Truyện Yêu Thích" };
-            Phone.WaitUntil(() => StartedApp.Rows(list).Select(row => row.Split("  ")[1]).SequenceEqual(expected), "the renamed and the new category");
+            var expected = new[] { "Truyện cười ngắn", "Truyện cười học đường", "Câu nói vui", "Ảnh vui", "Truyện cười gia đình" };
+            Phone.WaitUntil(() => App.AppDatabase.MenuDB.GetMenusAync().Result.Select(m => m.Name).SequenceEqual(expected), "the renamed and the new category stored");
+            StartedApp.PullToRefresh(StartedApp.LoadedList());
+            Phone.WaitUntil(() => StartedApp.Rows(list).Select(row => row.Split("  ")[1]).SequenceEqual(expected.Append("Truyện Yêu Thích")), "the renamed and the new category");
         }
 
         [Fact]
@@ -87,7 +91,7 @@ namespace ComedyStory.Tests
         [Fact]
         public void SentencePageTogglesTheLikeAndSendsOnlyANewOneToTheServer()
         {
-            var server = StartedApp.LaunchAndOpen("Câu nói vui");
+            StartedApp.LaunchAndOpen("Câu nói vui");
             var list = StartedApp.LoadedList();
             Assert.IsType<SentencePage>(Phone.Invoke(() => Phone.FrontPage));
             const string sentence = "Ăn kiêng từ thứ Hai, tuần nào cũng là thứ Hai tuần sau.";
@@ -95,19 +99,19 @@ namespace ComedyStory.Tests
 
             StartedApp.Click(() => Phone.Cells(list)[0]);
             Assert.Equal(sentence + "  selected_heart.png  9  ic_share_stroke.png", StartedApp.Rows(list)[0]);
-            Phone.WaitUntil(() => StartedApp.ServerLikes(server, 1203) == 9, "the like on the server");
+            Phone.WaitUntil(() => StartedApp.ServerLikes(1203) == 9, "the like on the server");
             Phone.WaitUntil(() => StartedApp.Stored(12, 1203) is { IsLike: 1, LikeNumber: 9 }, "the like stored");
 
             StartedApp.Click(() => Phone.Cells(list)[0]);
             Assert.Equal(sentence + "  unselected_heart.png  8  ic_share_stroke.png", StartedApp.Rows(list)[0]);
             Phone.WaitUntil(() => StartedApp.Stored(12, 1203) is { IsLike: 0, LikeNumber: 8 }, "the like taken back, stored");
-            Assert.Equal(9, StartedApp.ServerLikes(server, 1203));
+            Assert.Equal(9, StartedApp.ServerLikes(1203));
         }
 
         [Fact]
         public void ImagePageListsImageAddressesAndTogglesALike()
         {
-            var server = StartedApp.LaunchAndOpen("Ảnh vui");
+            StartedApp.LaunchAndOpen("Ảnh vui");
             var list = StartedApp.LoadedList();
             Assert.IsType<ImagePage>(Phone.Invoke(() => Phone.FrontPage));
             var cat = "Mèo ngủ trưa  " + StartedApp.Host + "/uploads/images/meo-ngu-trua.jpg  ";
@@ -115,7 +119,7 @@ namespace ComedyStory.Tests
 
             StartedApp.Click(() => Phone.Cells(list)[1]);
             Assert.Equal(cat + "selected_heart.png  13  ic_share_stroke.png", StartedApp.Rows(list)[1]);
-            Phone.WaitUntil(() => StartedApp.ServerLikes(server, 1301) == 13, "the like on the server");
+            Phone.WaitUntil(() => StartedApp.ServerLikes(1301) == 13, "the like on the server");
         }
 
         [Fact]

@@ -58,12 +58,11 @@ namespace ComedyStory.Tests
         /// <summary>
         /// Starts the server and the app, and opens the category whose row shows the given name.
         /// </summary>
-        public static Server LaunchAndOpen(string category)
+        public static void LaunchAndOpen(string category)
         {
-            var started = StartServer();
+            StartServer();
             Launch();
             Tap(LoadedList(), category);
-            return started;
         }
 
         public static void Back()
@@ -110,7 +109,10 @@ namespace ComedyStory.Tests
             return App.AppDatabase.StoryDB.GetNewestStoriesAync(typeId).Result.First(story => story.ServerId == storyId);
         }
 
-        public static int ServerLikes(Server server, int storyId)
+        /// <summary>
+        /// The like_number that the running server holds for the story.
+        /// </summary>
+        public static int ServerLikes(int storyId)
         {
             lock (server)
             {
