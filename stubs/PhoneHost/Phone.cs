@@ -20,7 +20,7 @@ namespace PhoneHost
         /// <summary>
         /// Sets the platform up, as the phone does before the app starts, and starts the app.
         /// </summary>
-        public static App Launch()
+        public static void Launch()
         {
             if (mainThread == null)
             {
@@ -28,12 +28,7 @@ namespace PhoneHost
                 Device.PlatformServices = new PlatformServices(mainThread, Path.Combine(Path.GetTempPath(), "PhoneHost-store"));
                 DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             }
-            return Invoke(() =>
-            {
-                var app = new App();
-                ComeToFront(app.MainPage);
-                return app;
-            });
+            Invoke(() => ComeToFront(new App().MainPage));
         }
 
         public static T Invoke<T>(Func<T> func)
