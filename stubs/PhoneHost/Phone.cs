@@ -68,6 +68,14 @@ namespace PhoneHost
         }
 
         /// <summary>
+        /// Waits until the list has loaded: it is not refreshing and shows rows.
+        /// </summary>
+        public static void WaitUntilLoaded(ListView list, string what)
+        {
+            WaitUntil(() => Invoke(() => !list.IsRefreshing && Rows(list).Count > 0), what);
+        }
+
+        /// <summary>
         /// The page in front: the top page of the app's navigation stack.
         /// </summary>
         public static Page FrontPage => ((NavigationPage)Application.Current.MainPage).CurrentPage;

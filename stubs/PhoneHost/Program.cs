@@ -13,7 +13,7 @@ namespace PhoneHost
             Phone.Launch();
             var page = Phone.Invoke(() => Phone.FrontPage);
             var list = Phone.Invoke(() => Phone.Find<ListView>(page).First());
-            Phone.WaitUntil(() => Phone.Invoke(() => !list.IsRefreshing && Phone.Rows(list).Count > 0), "the categories");
+            Phone.WaitUntilLoaded(list, "the categories");
             Phone.Invoke(() =>
             {
                 Console.WriteLine(page.Title);

@@ -14,6 +14,11 @@ namespace StoryServer
 {
     public class Server : IDisposable
     {
+        /// <summary>
+        /// The data file beside the server.
+        /// </summary>
+        public static readonly string DataFile = Path.Combine(AppContext.BaseDirectory, "stories.json");
+
         readonly HttpListener listener = new HttpListener();
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace ComedyStory.Tests
         public static Server StartServer()
         {
             server?.Dispose();
-            return server = new Server(port, Path.Combine(AppContext.BaseDirectory, "stories.json"));
+            return server = new Server(port, Server.DataFile);
         }
 
         public static void Launch(string databasePath = null, bool connected = true)
@@ -80,7 +80,7 @@ namespace ComedyStory.Tests
                 var page = Phone.FrontPage is TabbedPage tabs ? tabs.CurrentPage : Phone.FrontPage;
                 return Phone.Find<ListView>(page).First();
             });
-            Phone.WaitUntil(() => Phone.Invoke(() => !list.IsRefreshing && Phone.Rows(list).Count > 0), "a loaded list");
+            Phone.WaitUntilLoaded(list, "a loaded list");
             return list;
         }
 
