@@ -34,7 +34,7 @@ namespace ComedyStory.ViewModels
         {
             set
             {
-                // Setting null is allowed here, but MarkReadStory below then uses a null story.
+                // Setting null is allowed here; no story is then marked read.
                 storyModel = value;
                 if (storyModel != null)
                 {
@@ -65,7 +65,10 @@ namespace ComedyStory.ViewModels
                 // Count setters.
                 OnPropertyChanged("PreviousBtnVisible");
                 // Every story that is set is saved as read and announced to the list pages.
-                MarkReadStory(value);
+                if (storyModel != null)
+                {
+                    MarkReadStory(value);
+                }
             }
             get
             {

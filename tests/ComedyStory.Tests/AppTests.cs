@@ -168,6 +168,7 @@ namespace ComedyStory.Tests
             StartedApp.Click(Front, 1);
             Assert.Equal(new[] { "selected_heart.png", "next_btn.png" }, Screen().Skip(1));
             Phone.WaitUntil(() => StartedApp.Stored(1, 101).IsLike == 1, "the like stored");
+            Phone.Invoke(() => ((StoryDetailPageDetail)Front()).SelectedStory = null);
         }
 
         [Fact]
