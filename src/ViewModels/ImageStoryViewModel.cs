@@ -191,13 +191,13 @@ namespace ComedyStory.ViewModels
                 BaseAddress = new Uri(Constants.HOST),
                 Timeout = TimeSpan.FromSeconds(10)
             }, new RefitSettings(new NewtonsoftJsonContentSerializer()));
-            // When cached stories exist, the server fetch runs in the background and only writes
-            // to the database; the list on screen is not reloaded from it.
+            // When cached stories exist, the server fetch runs in the background, writes to the
+            // database and then reloads the list on screen from it.
             if (StoryItems.Count > 0)
             {
                 try
                 {
-                    welmetorApi.GetStories(menu.ServerId).ContinueWith((result) =>
+                    welmetorApi.GetStories(menu.ServerId).ContinueWith(async (result) =>
                     {
                         // result.Result throws inside the continuation if the request failed; the
                         // surrounding catch does not see that.
@@ -206,8 +206,9 @@ namespace ComedyStory.ViewModels
                         {
                             foreach (StoryModel item in items)
                             {
-                                App.AppDatabase.StoryDB.SaveItemAsync(item, false);
+                                await App.AppDatabase.StoryDB.SaveItemAsync(item, false);
                             }
+                            Device.BeginInvokeOnMainThread(() => GetLocalStory());
                         }
                     });
                 }

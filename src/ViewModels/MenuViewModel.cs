@@ -61,28 +61,29 @@ namespace ComedyStory.ViewModels
         public async Task GetMenusFromApi()
         {
             IsRefreshing = true;
-            // Not awaited; the Count check below may see a list that is still loading.
-            GetLocalMenus();
+            // Awaited, so the Count check below sees the stored menus.
+            await GetLocalMenus();
             IWelmetorApis welmetorApi = RestService.For<IWelmetorApis>(new HttpClient()
             {
                 BaseAddress = new Uri(Constants.HOST),
                 Timeout = TimeSpan.FromSeconds(10)
             }, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             // The liked entry is always present, so a count above 1 means real menus are cached.
-            // In that case the server sync runs in the background and the screen is not updated.
+            // In that case the server sync runs in the background and then reloads the list.
             if (MenuItems.Count > 1)
             {
                 try
                 {
-                    welmetorApi.GetMenus().ContinueWith((result) =>
+                    welmetorApi.GetMenus().ContinueWith(async (result) =>
                     {
                         ObservableCollection<MenuModel> items = result.Result;
                         if (items != null && items.Count > 0)
                         {
                             foreach (MenuModel item in items)
                             {
-                                App.AppDatabase.MenuDB.SaveItemAsync(item);
+                                await App.AppDatabase.MenuDB.SaveItemAsync(item);
                             }
+                            Device.BeginInvokeOnMainThread(() => GetLocalMenus());
                         }
                     });
                 }

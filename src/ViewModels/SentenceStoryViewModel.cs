@@ -187,13 +187,13 @@ namespace ComedyStory.ViewModels
                 BaseAddress = new Uri(Constants.HOST),
                 Timeout = TimeSpan.FromSeconds(10)
             }, new RefitSettings(new NewtonsoftJsonContentSerializer()));
-            // With a cache, the server fetch only updates the database in the background and the
-            // screen is not refreshed.
+            // With a cache, the server fetch updates the database in the background and then
+            // reloads the list.
             if (StoryItems.Count > 0)
             {
                 try
                 {
-                    welmetorApi.GetStories(menu.ServerId).ContinueWith((result) =>
+                    welmetorApi.GetStories(menu.ServerId).ContinueWith(async (result) =>
                     {
                         // result.Result throws inside the continuation if the request failed.
                         ObservableCollection<StoryModel> items = result.Result;
@@ -201,8 +201,9 @@ namespace ComedyStory.ViewModels
                         {
                             foreach (StoryModel item in items)
                             {
-                                App.AppDatabase.StoryDB.SaveItemAsync(item, false);
+                                await App.AppDatabase.StoryDB.SaveItemAsync(item, false);
                             }
+                            Device.BeginInvokeOnMainThread(() => GetLocalStory());
                         }
                     });
                 }

@@ -127,27 +127,29 @@ namespace ComedyStory.ViewModels
                 return;
             }
 			IsRefreshing = true;
-            // Not awaited; the Count check below may see the old list.
-            GetLocalStory(IsRead);
+            // Awaited, so the Count check below sees what is stored now.
+            await GetLocalStory(IsRead);
             IWelmetorApis welmetorApi = RestService.For<IWelmetorApis>(new HttpClient()
             {
                 BaseAddress = new Uri(Constants.HOST),
                 Timeout = TimeSpan.FromSeconds(10)
             }, new RefitSettings(new NewtonsoftJsonContentSerializer()));
-            // With a cache, the server sync only updates the database in the background.
+            // With a cache, the server sync updates the database in the background and then
+            // reloads the list.
             if (StoryItems.Count > 0)
             {
                 try
                 {
-                    welmetorApi.GetStories(menu.ServerId).ContinueWith((result) =>
+                    welmetorApi.GetStories(menu.ServerId).ContinueWith(async (result) =>
                     {
                         ObservableCollection<StoryModel> items = result.Result;
                         if (items != null && items.Count > 0)
                         {
                             foreach (StoryModel item in items)
                             {
-                                App.AppDatabase.StoryDB.SaveItemAsync(item, false);
+                                await App.AppDatabase.StoryDB.SaveItemAsync(item, false);
                             }
+                            Device.BeginInvokeOnMainThread(() => GetLocalStory(IsRead));
                         }
                     });
                 }

@@ -61,12 +61,8 @@ namespace ComedyStory.Tests
                 server.Categories.Add(new JsonObject { ["id"] = 3, ["name"] = "Truyện cười gia đình", ["description"] = "", ["icon_url"] = "gia-dinh.png" });
             }
 
-            // With categories on screen the refresh may only sync them into the database in the
-            // background; the next refresh shows what it stored.
             StartedApp.PullToRefresh(list);
             var expected = new[] { "Truyện cười ngắn", "Truyện cười học đường", "Câu nói vui", "Ảnh vui", "Truyện cười gia đình" };
-            Phone.WaitUntil(() => App.AppDatabase.MenuDB.GetMenusAync().Result.Select(m => m.Name).SequenceEqual(expected), "the renamed and the new category stored");
-            StartedApp.PullToRefresh(StartedApp.LoadedList());
             Phone.WaitUntil(() => StartedApp.Rows(list).Select(row => row.Split("  ")[1]).SequenceEqual(expected.Append("Truyện Yêu Thích")), "the renamed and the new category");
         }
 
@@ -84,6 +80,9 @@ namespace ComedyStory.Tests
             StartedApp.Back();
             Phone.WaitUntil(() => StartedApp.Rows(unread).Length == 2, "the read story gone from the unread tab");
             Assert.DoesNotContain(StartedApp.Rows(unread), row => row.StartsWith("Con gà"));
+            StartedApp.AddServerStory(104, 1, "Lợn biết bay", "<html><body><p>Lợn biết bay.</p></body></html>");
+            StartedApp.PullToRefresh(unread);
+            Phone.WaitUntil(() => StartedApp.Rows(unread).Any(row => row.StartsWith("Lợn biết bay")), "the server's new story after a refresh");
             Phone.Invoke(() => tabs.CurrentPage = tabs.Children[1]);
             Assert.Equal(new[] { "Con gà biết gáy  selected_heart.png  4" }, StartedApp.Rows(StartedApp.LoadedList()));
         }
@@ -106,6 +105,10 @@ namespace ComedyStory.Tests
             Assert.Equal(sentence + "  unselected_heart.png  8  ic_share_stroke.png", StartedApp.Rows(list)[0]);
             Phone.WaitUntil(() => StartedApp.Stored(12, 1203) is { IsLike: 0, LikeNumber: 8 }, "the like taken back, stored");
             Assert.Equal(9, StartedApp.ServerLikes(1203));
+
+            StartedApp.AddServerStory(1204, 12, "Câu mới trên máy chủ", "Câu mới trên máy chủ");
+            StartedApp.PullToRefresh(list);
+            Phone.WaitUntil(() => StartedApp.Rows(list)[0].StartsWith("Câu mới trên máy chủ"), "the server's new sentence after a refresh");
         }
 
         [Fact]
@@ -120,6 +123,10 @@ namespace ComedyStory.Tests
             StartedApp.Click(() => Phone.Cells(list)[1]);
             Assert.Equal(cat + "selected_heart.png  13  ic_share_stroke.png", StartedApp.Rows(list)[1]);
             Phone.WaitUntil(() => StartedApp.ServerLikes(1301) == 13, "the like on the server");
+
+            StartedApp.AddServerStory(1303, 13, "Gà tập bay", "uploads/images/ga-tap-bay.jpg");
+            StartedApp.PullToRefresh(list);
+            Phone.WaitUntil(() => StartedApp.Rows(list)[0].StartsWith("Gà tập bay  " + StartedApp.Host + "/uploads/images/ga-tap-bay.jpg"), "the server's new image after a refresh");
         }
 
         [Fact]

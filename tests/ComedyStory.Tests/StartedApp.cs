@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using ComedyStory.DB;
 using ComedyStory.Models;
 using PhoneHost;
@@ -107,6 +108,17 @@ namespace ComedyStory.Tests
         public static StoryModel Stored(int typeId, int storyId)
         {
             return App.AppDatabase.StoryDB.GetNewestStoriesAync(typeId).Result.First(story => story.ServerId == storyId);
+        }
+
+        /// <summary>
+        /// Adds a story to the running server.
+        /// </summary>
+        public static void AddServerStory(int storyId, int typeId, string title, string content)
+        {
+            lock (server)
+            {
+                server.Stories.Add(new JsonObject { ["id"] = storyId, ["title"] = title, ["content"] = content, ["like_number"] = 0, ["type_id"] = typeId });
+            }
         }
 
         /// <summary>
