@@ -32,8 +32,7 @@ namespace ComedyStory.ViewModels
                 if (value != null)
                 {
                     selectedStory = value;
-                    // Raises "SelectedStory", which is not this property's name "SelectedModel".
-                    OnPropertyChanged("SelectedStory");
+                    OnPropertyChanged("SelectedModel");
                 }
             }
             get

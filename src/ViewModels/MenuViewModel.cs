@@ -32,8 +32,7 @@ namespace ComedyStory.ViewModels
             set
             {
                 menuItems = value;
-                // The property name raised here does not match MenuItems.
-                OnPropertyChanged("Items change");
+                OnPropertyChanged("MenuItems");
             }
         }
 
