@@ -109,21 +109,19 @@ namespace ComedyStory.ViewModels
             {
                 return new Command(async () =>
                 {
-                    GetLikedStories();
+                    await GetLikedStories();
                 });
             }
         }
 
-        public void GetLikedStories()
+        public async Task GetLikedStories()
         {
             if (menu == null)
             {
                 return;
             }
-			// GetLocalStory is not awaited, so IsRefreshing goes back to false before the load
-			// finishes.
 			IsRefreshing = true;
-            GetLocalStory();
+            await GetLocalStory();
 			IsRefreshing = false;
         }
 
