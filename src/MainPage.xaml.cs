@@ -3,6 +3,7 @@ namespace ComedyStory
     using System;
 
     using ComedyStory.Models;
+    using ComedyStory.Utils;
     using ComedyStory.ViewModels;
     using ComedyStory.Views.ImageStories;
     using ComedyStory.Views.LikeStories;
@@ -51,7 +52,7 @@ namespace ComedyStory
 
             // The favourites entry is matched by LocalId before the ServerId switch, so it opens
             // its own page whatever its ServerId holds.
-            if (menu.LocalId == 11111117)
+            if (menu.LocalId == Constants.LIKED_STORY_ID)
             {
                 this.Navigation.PushAsync(new LikeStoriesPage(menu));
             }
@@ -61,11 +62,11 @@ namespace ComedyStory
                 // story list.
                 switch (menu.ServerId)
                 {
-                    case 12:
+                    case Constants.SENTENCE_ID:
                         this.Navigation.PushAsync(new SentencePage(menu));
                         break;
 
-                    case 13:
+                    case Constants.IMAGE_ID:
                         this.Navigation.PushAsync(new ImagePage(menu));
                         break;
 

@@ -3,6 +3,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ComedyStory.Models;
+using ComedyStory.Utils;
 using ComedyStory.ViewModels;
 using ComedyStory.Views.StoryDetails;
 
@@ -60,7 +61,7 @@ namespace ComedyStory.Views.LikeStories
 		{
 			var story = (StoryModel)((ImageButton)sender).BindingContext;
 			// Type 13 stories share their image address as a link; all others share only their title.
-			if (story.TypeId == 13)
+			if (story.TypeId == Constants.IMAGE_ID)
 			{
 				Share.RequestAsync(new ShareTextRequest
 				{
