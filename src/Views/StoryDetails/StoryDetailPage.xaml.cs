@@ -87,10 +87,10 @@ namespace ComedyStory.Views.StoryDetails
 
         public void MoveToPrevious()
         {
-            var next = viewModel.CurrentIndex - 1;
-            // With 3 stories and CurrentIndex 1, next is 0 and the step is allowed; at
+            var previous = viewModel.CurrentIndex - 1;
+            // With 3 stories and CurrentIndex 1, previous is 0 and the step is allowed; at
             // CurrentIndex 0 it is not.
-            if (0 <= next && viewModel.CurrentIndex < viewModel.StoryItems.Count)
+            if (0 <= previous && viewModel.CurrentIndex < viewModel.StoryItems.Count)
             {
     			viewModel.CurrentIndex -= 1;
                 viewModel.SelectedStory = viewModel.StoryItems[viewModel.CurrentIndex];
